@@ -23,8 +23,7 @@ public class Dice2 : MonoBehaviour {
 	public Texture trespesosNM;
 	/// <summary>
 	/// The type table is static, so dice types added or removed at runtime are shared by every
-	/// Dice2 instance. Entries added through addNewDiceType hold only four fields, so index 4 must
-	/// never be read for custom types.
+	/// Dice2 instance. Entries added through addNewDiceType hold the type's name as the fifth field.
 	/// </summary>
 	public  static Dictionary<string, string[]> dList = new Dictionary<string, string[]>() {
 		// key:	<number of sides>, 
@@ -359,7 +358,7 @@ public class Dice2 : MonoBehaviour {
 	/// Dictionary.Add.
 	/// </summary>
 	public bool addNewDiceType(string dName, int dType, string pathTXT, string pathNM) {
-		dList.Add(dName, new string[] { dType+"", pathTXT, pathNM, "custom" });
+		dList.Add(dName, new string[] { dType+"", pathTXT, pathNM, "custom", dName });
 		return true;
 	}
 	/// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
 
-using Garralin;
 
 /// <summary>
 /// Reads a d12 result from X and Z angles in tenths of a degree; a larger accuracy widens every

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
 
-using Garralin;
 // Class for the d20 die.
 public class Die_d20 : Die
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
 
-using Garralin;
 
 /// <summary>
 /// Reads a d4 result from its resting X and Z angles; Y is never consulted, so spin about the

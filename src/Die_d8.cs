@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
 
-using Garralin;
 
 /// <summary>
 /// Reads a d8 result from X and Z angles in tenths of a degree; the first matching check wins, so

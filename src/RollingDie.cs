@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Linq;
 /// <summary>
 /// Wraps a spawned die object together with its Die component and per-roll state; the constructor
-/// takes the Die component from the object, and grp is accepted but never stored.
+/// takes the Die component from the object and keeps the index of its dice group.
 /// </summary>
 public class RollingDie {
 	public GameObject gameObject;
@@ -25,6 +25,7 @@ public class RollingDie {
 	public RollingDie(GameObject gameObject, string type, int grp=0){
 		this.gameObject = gameObject;
 		this.type= type;
+		this.grp = grp;
 		die = (Die)gameObject.GetComponent(typeof(Die));
 	}
 	public bool rolling {

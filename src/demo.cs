@@ -456,6 +456,7 @@ public class demo : MonoBehaviour
 	/// </summary>
 	private void Awake(){
 	    tbl = new tables();
+		fl = new newfaceloader();
 		loadState();
 	}
 	
@@ -661,6 +662,7 @@ public class demo : MonoBehaviour
 	
 	public void addCustomBG(string msg){
 		string[] parse = msg.Split(';');
+		fl.addCustomBG(parse[0], parse[1]);
 		tbl.addNewBG(parse[0], parse[1]);
 		Resources.UnloadUnusedAssets();
 	}
@@ -1161,9 +1163,6 @@ public class demo : MonoBehaviour
 			
 			// A group with no readable dice on this table adds no line and nothing to the total.
 			if(n == 0) continue;
-			if(dGroup[7] != string.Empty){
-				grSumm = nn;
-			}
 			// Keep-highest H: a die is kept only if it is outside the lowest (count minus H)
 			// values and inside the top H. A kept die is shown in brackets; every other die is set
 			// to 0. Comparison is by value, so dice with equal values are treated the same.
@@ -1215,6 +1214,10 @@ public class demo : MonoBehaviour
 			//calc
 			string res = n + Dice2.dList[dGroup[0]][4] + gMod+" ["+string.Join(",", s.ToArray())+"]";
 			grSumm = v.Sum();
+			// A target-count group counts its successes instead of adding its dice.
+			if(dGroup[7] != string.Empty){
+				grSumm = nn;
+			}
 			// The flat modifier is added to the group sum after the dropped dice have been set to
 			// 0.
 			if(Int32.Parse(dGroup[2]) != 0){

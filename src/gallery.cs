@@ -108,13 +108,13 @@ public class gallery : MonoBehaviour
 
     void Update()
     {
-        if ((demo.mode==(int)demo.buyMode.gallery) && !activestate)
+        if ((demo.mode==demo.MODE_GALLERY) && !activestate)
             activateGallery();
-        if ((demo.mode != (int)demo.buyMode.gallery) && activestate)
+        if ((demo.mode != demo.MODE_GALLERY) && activestate)
             deactivateGallery();
 
         // Taps are ignored while shtorka3.pos is 2 or more, and in the editor.
-        if ((demo.mode == (int)demo.buyMode.gallery) && (shtorka3.pos<2))
+        if ((demo.mode == demo.MODE_GALLERY) && (shtorka3.pos<2))
         {
             if (!Application.isEditor && Input.GetMouseButtonDown(0))
             {
@@ -152,7 +152,7 @@ public class gallery : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (demo.mode == (int)demo.buyMode.gallery)
+        if (demo.mode == demo.MODE_GALLERY)
         {
             // The material alpha is only rewritten when the slider value has changed.
             if (trValue != galleryDieTr)
@@ -170,7 +170,7 @@ public class gallery : MonoBehaviour
                 dicePos = sliderPos;
             }
 
-            if (Input.GetMouseButton(0))
+            if (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0))
             {
                 Vector3 relPos = Camera.main.ScreenToViewportPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
                 // Dragging only counts in the lower 60% of the screen and away from the left 10%,
@@ -221,7 +221,7 @@ public class gallery : MonoBehaviour
 
     void OnGUI()
     {
-        if (demo.mode == (int)demo.buyMode.gallery)
+        if (demo.mode == demo.MODE_GALLERY)
         {
             float offS = 0.215f;
 

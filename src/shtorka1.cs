@@ -137,11 +137,11 @@ public class shtorka1 : MonoBehaviour
 	
 	void OnGUI()
 	{
-		if((demo.mode == demo.browser || demo.mode == demo.browserGame) && demo.showSliderPanelGall
-		|| (demo.mode == demo.throwing || demo.mode == demo.throwingOnline) && demo.showSliderPanelRoll)
+		if((demo.mode == demo.MODE_GALLERY || demo.mode == demo.MODE_DICE_SHTORKA) && demo.showSliderPanelGall
+		|| (demo.mode == demo.MODE_ROLL || demo.mode == demo.MODE_ROLL_SHTORKA) && demo.showSliderPanelRoll)
 		{
 		
-			if(demo.showSliderPanelGall && demo.mode == demo.browser && (boxPos > 0))
+			if(demo.showSliderPanelGall && demo.mode == demo.MODE_GALLERY && (boxPos > 0))
 			{
 				BeginGUI();
 				GUI.depth = 0;
@@ -257,7 +257,7 @@ public class shtorka1 : MonoBehaviour
 				EndGUI();
 			}
 			
-			if(demo.showSliderPanelRoll && demo.mode == demo.throwing && (boxPos > 0))
+			if(demo.showSliderPanelRoll && demo.mode == demo.MODE_ROLL && (boxPos > 0))
 			{
 				BeginGUI();
 				GUI.depth = 0;
@@ -266,7 +266,7 @@ public class shtorka1 : MonoBehaviour
 				{
 					if(GUI.Button(new Rect(10+300, 5+top, 56, 56), plus2) && !demo.paused)
 					{
-						dm.SetMode(demo.browser);
+						dm.SetMode(demo.MODE_GALLERY);
 					}
 					GUI.Label(new Rect(121, 0+top, 150, 56), string.Empty+guitext.total, blankSkin.customStyles[2]);
 					GUI.Label(new Rect(119, 0+top, 150, 56), string.Empty+guitext.total, blankSkin.customStyles[2]);
@@ -283,7 +283,7 @@ public class shtorka1 : MonoBehaviour
 					GUI.Label(new Rect(120, 5+top, 150, 56), string.Empty+guitext.total, blankSkin.customStyles[1]);
 					if(GUI.Button(new Rect(10+300, 5+top, 56, 56), up) && !demo.paused)
 					{
-						dm.SetMode(demo.browser);
+						dm.SetMode(demo.MODE_GALLERY);
 					}
 					if(GUI.Button(new Rect(20, 5+top, 56, 56), down))
 					{
