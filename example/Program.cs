@@ -59,7 +59,7 @@ public class Host
             case "screen": Screen.SetResolution(int.Parse(a[1]), int.Parse(a[2]), true); Frames(1); break;
             case "wait":
                 if (a.Length > 1) Frames((int)Math.Ceiling(F(a[1]) / PlayerLoop.step));
-                else for (int i = 0; i < 30000 && PlayerLoop.runningCoroutines > 0 && !Application.quitRequested; i++) PlayerLoop.Frame();
+                else for (int i = 0; i < 30000 && (i == 0 || PlayerLoop.runningCoroutines > 0) && !Application.quitRequested; i++) PlayerLoop.Frame();
                 break;
             case "show": Console.Write(Show()); break;
             case "quit": return false;
@@ -80,7 +80,7 @@ public class Host
         o.WriteLine("roll_info '" + guitext2.roll_info.Replace("\n", "\\n") + "'");
         foreach (RollingDie d in Dice.diceList.Values.Where(d => d.tableNum == demo.table))
             o.WriteLine("die " + d.gameObject.name + " " + d.type + " " + d.color + " group " + d.grp + " value " + d.die.getVal
-                + " frozen " + d.frozen + " at " + Pt(scene.rollCamera.camera.WorldToScreenPoint(d.gameObject.transform.position)));
+                 + " frozen " + d.frozen + " shader " + d.die.renderer.material.shader.name + " at " + Pt(scene.rollCamera.camera.WorldToScreenPoint(d.gameObject.transform.position)));
         GameObject p = GameObject.Find("galleryDie");
         if (p != null)
             o.WriteLine("preview " + gallery.galleryDie + " at " + Pt(scene.gallCamera.camera.WorldToScreenPoint(p.transform.position))

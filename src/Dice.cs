@@ -72,7 +72,7 @@ public class Dice : MonoBehaviour
 	
 	private void addDie(string type, string color, int table, int grp){
 		Vector3 pos = new Vector3(Random.Range(-3f, 3f), 1f + Random.value, Random.Range(-3f, 3f));
-		GameObject go = dice2.createDie(type, pos, Vector3.zero, dieScale(), color);
+		GameObject go = dice2.createDie(type, pos, Random.rotation.eulerAngles, dieScale(), color);
 		go.tag = "die";
 		go.name = "die" + (++dieCount);
 		RollingDie rd = new RollingDie(go, type, grp);

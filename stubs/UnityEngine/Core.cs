@@ -161,7 +161,7 @@ namespace UnityEngine
             for (Type t = src.GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized) continue;
+                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
                     object v = f.GetValue(src);
                     if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
                     f.SetValue(dst, v);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's API (not the engine): immediate-mode GUI without drawing. A
-// press hits the controls under it; each control drawn in a frame is recorded for the host.
+// press goes to the first control drawn under it; each control drawn in a frame is recorded for
+// the host.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -78,7 +79,7 @@ namespace UnityEngine
         {
             Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.x, r.y, 0)), b = matrix.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax, 0));
             controls.Add(new Control { kind = kind, text = text, rect = new Rect(a.x, a.y, b.x - a.x, b.y - a.y) });
-            if (!interactive || !Input.GetMouseButtonDown(0) || !r.Contains(Press())) return false;
+            if (!interactive || pressUsed || !Input.GetMouseButtonDown(0) || !r.Contains(Press())) return false;
             pressUsed = true;
             return true;
         }
