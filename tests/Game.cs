@@ -19,9 +19,12 @@ public sealed class Game : IDisposable
     public readonly Host host;
     readonly StringWriter output = new StringWriter();
     readonly TextWriter console = Console.Out;
+    readonly string ownData;
 
-    public Game(string data, int seed = 1)
+    /// <summary>Starts with the data folder given, or with a new one that goes with the game.</summary>
+    public Game(string data = null, int seed = 1)
     {
+        if (data == null) Directory.CreateDirectory(data = ownData = NewData());
         Console.SetOut(output);
         host = Host.Start(data, seed);
     }
@@ -42,7 +45,7 @@ public sealed class Game : IDisposable
     {
         var context = new Fresh();
         Type t = context.LoadFromAssemblyPath(typeof(Game).Assembly.Location).GetType(type.FullName);
-        try { t.GetMethod(method).Invoke(Activator.CreateInstance(t), args); }
+        try { t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Activator.CreateInstance(t), args); }
         catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         finally { context.Unload(); }
     }
@@ -74,5 +77,18 @@ public sealed class Game : IDisposable
         Assert.Empty(Debug.errors);
     }
 
-    public void Dispose() => Console.SetOut(console);
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        if (ownData != null) Directory.Delete(ownData, true);
+    }
+
+    /// <summary>A picture file of one colour.</summary>
+    public static void Png(string path, int width, int height, Color c)
+    {
+        var t = new Texture2D(width, height);
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++) t.SetPixel(x, y, c);
+        File.WriteAllBytes(path, t.EncodeToPNG());
+    }
 }
