@@ -55,7 +55,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -181,7 +180,6 @@ namespace UnityEngine
         public Camera camera => gameObject.camera;
         public GUIText guiText => gameObject.guiText;
         public AudioSource audio => gameObject.audio;
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
     }
 

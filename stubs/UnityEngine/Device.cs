@@ -10,7 +10,7 @@ using System.Text.Json;
 namespace UnityEngine
 {
     public enum ScreenOrientation { Portrait, LandscapeLeft, AutoRotation, Landscape = LandscapeLeft }
-    public enum KeyCode { None, Space, Return, Escape, F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12 }
+    public enum KeyCode { Space, Return, F2, F3, F5, F6, F7, F10, F11, F12 }
     public enum TouchScreenKeyboardType { Default }
 
     public static class Screen

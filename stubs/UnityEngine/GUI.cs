@@ -19,10 +19,7 @@ namespace UnityEngine
         public Font font;
     }
 
-    public class TextMesh : Component
-    {
-        public string text;
-    }
+    public class TextMesh : Component { }
 
     public class GUIStyleState
     {

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public enum ForceMode { Force, Impulse }
     public enum RigidbodyConstraints { None, FreezePosition }
-    public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32, DXT1, DXT5 }
+    public enum TextureFormat { RGBA32, ARGB32, DXT5 }
 
     public class Shader : Object
     {
@@ -53,7 +53,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material material;
-        public bool enabled = true;
     }
 
     public class Texture : Object
@@ -224,7 +223,6 @@ namespace UnityEngine
     {
         public Transform transform;
         public Rigidbody rigidbody;
-        public float distance;
     }
 
     public static class Physics
@@ -248,7 +246,6 @@ namespace UnityEngine
                 if (t < 0 || t >= best) continue;
                 best = t;
                 hit.transform = g.transform;
-                hit.distance = t;
                 Transform body = g.transform;
                 while (body != null && body.rigidbody == null) body = body.parent;
                 hit.rigidbody = body?.rigidbody;
