@@ -41,7 +41,7 @@ public class Dice : MonoBehaviour
 		return values(from, to).Select(v => v.ToString()).ToArray();
 	}
 	
-	private IEnumerable<RollingDie> onTable(int table){
+	private static IEnumerable<RollingDie> onTable(int table){
 		return diceList.Values.Where(d => d.tableNum == table).ToList();
 	}
 	
@@ -161,7 +161,7 @@ public class Dice : MonoBehaviour
 	}
 	
 	public static void unsleepAllDice(int table){
-		foreach(RollingDie rd in diceList.Values.Where(d => d.tableNum == table)) rd.sleeping = false;
+		foreach(RollingDie rd in onTable(table)) rd.sleeping = false;
 	}
 	
 	// Dice strings: dice joined by '|', fields by ','.

@@ -198,11 +198,11 @@ namespace UnityEngine
             {
                 Vector3 p = position, s = lossyScale;
                 Quaternion r = rotation;
-                bool wasRoot = _parent == null && PlayerLoop.roots.Remove(gameObject);
+                PlayerLoop.roots.Remove(gameObject);
                 _parent?.children.Remove(this);
                 _parent = null;
                 if (value != null) Attach(value);
-                else if (wasRoot || !gameObject.destroyed && !gameObject.isAsset) PlayerLoop.roots.Add(gameObject);
+                else if (!gameObject.destroyed && !gameObject.isAsset) PlayerLoop.roots.Add(gameObject);
                 position = p;
                 rotation = r;
                 Vector3 ps = value == null ? Vector3.one : value.lossyScale;
