@@ -915,6 +915,7 @@ public class demo : MonoBehaviour
 									dice.addDie(gallery.galleryDie);
 								}
 							}
+							touchStartPos = Input.mousePosition;
 							SetMode(MODE_ROLL);
 						}
 						else if(hit.transform.tag == "customType"){
@@ -1079,7 +1080,7 @@ public class demo : MonoBehaviour
 			List<int> v = new List<int>();
 			int nn = 0;
 				
-			foreach(KeyValuePair<string, RollingDie> rDie in Dice.diceList){
+			foreach(KeyValuePair<string, RollingDie> rDie in Dice.diceList.ToList()){
 				// Only dice in this group, on the active table and not marked sleeping are
 				// counted.
 				if(rDie.Value.grp == i && rDie.Value.tableNum == table

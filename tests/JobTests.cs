@@ -147,6 +147,18 @@ public class JobTests
     }
 
     [Fact]
+    public void RollResults_DiceAddedWhileTheyAreWorkedOutAreCountedToo()
+    {
+        if (Game.Elsewhere(this)) return;
+        using var g = new Game();
+        g.Do(OpenGallery, TypeD6, PanelUp, TapPreview, "wait 0.3", OpenGallery, TypeD8, TapPreview, Roll, "wait");
+        Assert.Empty(Debug.errors);
+        int[] v = DiceShown(g).Select(d => int.Parse(d.Groups[5].Value)).ToArray();
+        Assert.Equal($"roll_info '2d6 [{v[0]},{v[1]}]={v[0] + v[1]}\\n1d8 [{v[2]}]={v[2]}\\n'", Line(g, "roll_info"));
+        Assert.Contains($"total '{v.Sum()}'", g.Show());
+    }
+
+    [Fact]
     public void TapADie_KicksItAndWorksTheResultsOut()
     {
         if (Game.Elsewhere(this)) return;
@@ -227,6 +239,8 @@ public class JobTests
         g.Do("down 600 400", "up 400 400");
         Assert.Equal(1, demo.table);
         Assert.True(Dice.diceList.Values.Single().gameObject.active);
+        g.Do("tap 150 500", OpenGallery, TapPreview);
+        Assert.Equal((1, 2), (demo.table, DiceShown(g).Length));
     }
 
     [Fact]
@@ -391,6 +405,8 @@ public class JobTests
         Assert.Equal((720, 1280), (Screen.width, Screen.height));
         Assert.True(demo.p_mode && main.GetComponent<shtorka1>().enabled && !main.GetComponent<shtorka2>().enabled);
         Assert.Contains("gui Button 'textures/up' at 581,46", g.Show());
+        g.Do(Settings + "0;1;1;0;1;1;1;1;5;1;1;1;1;1;1;1;5;2", "wait");
+        Assert.Equal((720, 1280), (Screen.width, Screen.height));
     }
 
     [Fact]

@@ -23,14 +23,14 @@ namespace UnityEngine
 
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 
-        /// <summary>Turning the phone swaps width and height when they disagree with the orientation.</summary>
+        /// <summary>Turning the phone swaps width and height when they disagree with a fixed orientation; AutoRotation follows the device, which has not turned.</summary>
         public static ScreenOrientation orientation
         {
             get => _orientation;
             set
             {
                 _orientation = value;
-                if ((value == ScreenOrientation.Portrait) == (width > height)) SetResolution(height, width, true);
+                if (value != ScreenOrientation.AutoRotation && (value == ScreenOrientation.Portrait) == (width > height)) SetResolution(height, width, true);
             }
         }
     }
