@@ -40,7 +40,7 @@ public class Host
                 Input.SetMouse(F(a[1]), F(a[2]), true); Frames(1);
                 Input.SetMouse(F(a[1]), F(a[2]), false); Frames(1);
                 break;
-            case "down": Input.SetMouse(F(a[1]), F(a[2]), true); Frames(1); break;
+            case "down":
             case "move": Input.SetMouse(F(a[1]), F(a[2]), true); Frames(1); break;
             case "up": Input.SetMouse(F(a[1]), F(a[2]), false); Frames(1); break;
             case "key": Input.PressKey(Enum.Parse<KeyCode>(a[1])); Frames(1); break;

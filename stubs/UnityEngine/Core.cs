@@ -42,7 +42,6 @@ namespace UnityEngine
                 foreach (Component c in g.components) c.destroyed = true;
                 foreach (Transform t in g.transform.children.ToArray()) Destroy(t.gameObject);
                 g.transform.parent = null;
-                PlayerLoop.roots.Remove(g);
             }
         }
     }
