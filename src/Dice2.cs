@@ -146,9 +146,6 @@ public class Dice2 : MonoBehaviour {
 			break;
 			
 		case 	"custom-metall":
-				// matType is replaced by the type name, so the cache key becomes name-name and
-				// both finishes of a custom type share one cache entry.
-				matType =dieType;
 			if (dMats.ContainsKey(dieType + "-" + matType)){
 				dieObject.renderer.material = dMats[dieType + "-" + matType];
 			}
@@ -156,6 +153,7 @@ public class Dice2 : MonoBehaviour {
 				Material mat = Instantiate(Resources.Load("Materials/"+  matName) as Material) as Material;
 				Texture2D texture = new Texture2D(256, 256, TextureFormat.ARGB32, false);
 				image = new WWW("file://" + dList[dieType][1]);
+				while(!image.isDone) {}
 				image.LoadImageIntoTexture(texture);
 				mat.SetTexture("_MainTex", texture );
 				
@@ -163,6 +161,7 @@ public class Dice2 : MonoBehaviour {
 				// by 256.
 				texture = new Texture2D(512, 512, TextureFormat.ARGB32, false);
 				image = new WWW("file://" + dList[dieType][2]);
+				while(!image.isDone) {}
 				image.LoadImageIntoTexture(texture);	
 				mat.SetTexture("_BumpMap", texture );
 				
@@ -173,7 +172,6 @@ public class Dice2 : MonoBehaviour {
 			break;	
 			
 		case 	"custom-color":
-			matType =dieType;
 			if (dMats.ContainsKey(dieType + "-" + matType)){
 				dieObject.renderer.material = dMats[dieType + "-" + matType];
 			}
@@ -181,10 +179,11 @@ public class Dice2 : MonoBehaviour {
 				Material mat = Instantiate(Resources.Load("Materials/"+  matName) as Material) as Material;
 				Texture2D texture = new Texture2D(256, 256, TextureFormat.ARGB32, false);
 				image = new WWW("file://" + dList[dieType][1]);
+				while(!image.isDone) {}
 				image.LoadImageIntoTexture(texture);
 				
-				// matType now holds the type name, so this test is never true here and the texture
-				// always goes to _Texture2.
+				// matType is "color" here, so this test is never true and the texture always goes
+				// to _Texture2.
 				if(matType == "metall")
 				mat.SetTexture("_MainTex", texture );
 				else mat.SetTexture("_Texture2", texture );
@@ -192,6 +191,7 @@ public class Dice2 : MonoBehaviour {
 				
 				image = new WWW("file://" + dList[dieType][2]);
 				texture = new Texture2D(512, 512, TextureFormat.ARGB32, false);
+				while(!image.isDone) {}
 				image.LoadImageIntoTexture(texture);	
 				mat.SetTexture("_BumpMap", texture );
 				
@@ -366,6 +366,8 @@ public class Dice2 : MonoBehaviour {
 	/// </summary>
 	public bool deleteDiceType(string dName) {
 		dList.Remove(dName);
+		dMats.Remove(dName + "-metall");
+		dMats.Remove(dName + "-color");
 		return true;
 	}
 }

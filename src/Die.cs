@@ -106,12 +106,13 @@ public class Die :MonoBehaviour {
 	}
 	public void showSuccesses(){			// показать успех - для резервного показа
 		
-		StartCoroutine(showSucc());
+		// A highlight still running is stopped, so that it does not end this one early.
+		StopCoroutine("showSucc");
+		StartCoroutine("showSucc");
 	}
 	
 	IEnumerator showSucc(){
-		// Yielding once does not stop the coroutine, so a second call still runs and applies the
-		// highlight again.
+		// After a stopped highlight the flag is still set, and this one starts a frame later.
 		if (isSucceeding) {
 				yield return null;
 		}
@@ -121,6 +122,7 @@ public class Die :MonoBehaviour {
 	
 		yield return new WaitForSeconds(2f);
 		renderer.material.shader = origShader;
+		isSucceeding = false;
 	}
 	
 	public void kickDie(Vector3 dir){		// толкнуть кубик, слегка его развернув, кидаем короутину

@@ -283,6 +283,8 @@ public class demo : MonoBehaviour
 					Time.timeScale = ts;
 					paused = false;
 				}
+				// A shake is measured from now, not from a tilt made in another mode.
+				pacc = Input.acceleration;
 				GameObject.Find("guitext2").guiText.enabled = true;
 				if(mode ==  MODE_GALLERY){
 					camera2.camera.enabled = false;
@@ -328,7 +330,9 @@ public class demo : MonoBehaviour
 		shtorka3.startPosition = demo.adsHeight;
 		shtorka3.midPosition = shtorka3.startPosition + Screen.height / 8;
 		shtorka3.boxPos = shtorka3.midPosition;
-		wall1.transform.position = new Vector3(0,2f,-15.36f + (30.72f) * (demo.adsHeight)/Screen.height);
+		// In landscape the ads move the far wall, as orientScreen places it.
+		if(!p_mode) wall3.transform.localPosition = new Vector3((useNarrowScreen ? -7.5f : -10f)+20f*(demo.adsHeight)/Screen.height,2f,0);
+		else wall1.transform.position = new Vector3(0,2f,-15.36f + (30.72f) * (demo.adsHeight)/Screen.height);
 	}
 	
 	/// <summary>
@@ -601,11 +605,15 @@ public class demo : MonoBehaviour
 		if(sections.Length >14 && sections[14] != null){
 			useNarrowScreen = Int32.Parse(sections[14]) == 1;
 		}
-		if(useNarrowScreen){
+		if(!p_mode){
+			// In landscape the walls take the places that orientScreen gives them.
+			wall1.transform.localPosition = new Vector3(useNarrowScreen ? 8.1f : 10f,2f,0);
+			wall3.transform.localPosition = new Vector3((useNarrowScreen ? -7.5f : -10f)+20f*(adsHeight)/Screen.height,2f,0);
+		} else if(useNarrowScreen){
 			// The near wall is raised by the ad height in screen units. For example, h = 1920 and
-			// adsHeight = 100 give -15.36 + 30.72 * 100 / 1920 = -13.76, plus 4 on a narrow
+			// adsHeight = 100 give -15.36 + 30.72 * 100 / 1920 = -13.76, plus 3.536 on a narrow
 			// screen.
-			wall1.transform.position = new Vector3(0,2f,-15.36f + (30.72f) * (adsHeight) / Screen.height + 4f);
+			wall1.transform.position = new Vector3(0,2f,-15.36f + (30.72f) * (adsHeight) / Screen.height + 3.536f);
 			wall3.transform.position = new Vector3(0,2f,12.36f);
 		} else {
 			wall1.transform.position = new Vector3(0,2f,-15.36f + (30.72f) * (adsHeight) / Screen.height );
@@ -1063,11 +1071,11 @@ public class demo : MonoBehaviour
 		guitext2.roll_info = string.Empty;
 		
 		// If a Wait is already running, it is not started again, so only one coroutine owns the
-		// waiting flag.
+		// waiting flag; this one waits until that Wait ends.
 		if(!waiting){
 			yield return StartCoroutine("Wait");
 		} else {
-			yield return true;
+			while(waiting) yield return true;
 		}
 		string rollDetails = string.Empty;
 		int total = 0;

@@ -130,8 +130,10 @@ public class gallery : MonoBehaviour
                     string[] dArr = d.Concat(dl.ToArray()).ToArray();
                     // Slot = round((z - lp.z)/1.5 - 0.6 + sliderPos/1.5). Example: z = lp.z + 3.9
                     // with sliderPos 0 gives 2.6 - 0.6 = 2, which is "d6p". A tap past either end
-                    // of the row throws an index exception.
-                    string dd = dArr[Mathf.RoundToInt(-0.6f + (t2.z - lp.z) / 1.5f + (1.0f / 1.5f) * sliderPos)];
+                    // of the row picks nothing.
+                    int slot = Mathf.RoundToInt(-0.6f + (t2.z - lp.z) / 1.5f + (1.0f / 1.5f) * sliderPos);
+                    if ((slot < 0) || (slot >= dArr.Length)) return;
+                    string dd = dArr[slot];
                     // Changing the type keeps the current colour and rebuilds the colour row in
                     // the new shape.
                     SetGalleryDie(dd + "-" + galleryDie.Split('-')[1]);
@@ -139,7 +141,9 @@ public class gallery : MonoBehaviour
                 }
                 else if ((touch.y >= 0.7f) && (touch.y < 0.85f))
                 {
-                    string c = dieColors[Mathf.RoundToInt(-0.6f + (t2.z - lp.z) / 1.5f + (1.0f / 1.5f) * sliderPos)];
+                    int slot = Mathf.RoundToInt(-0.6f + (t2.z - lp.z) / 1.5f + (1.0f / 1.5f) * sliderPos);
+                    if ((slot < 0) || (slot >= dieColors.Length)) return;
+                    string c = dieColors[slot];
                     SetGalleryDie(galleryDie.Split('-')[0] + "-" + c);
                     if (noTrColors.Contains(c))
                         showTransparency = false;
@@ -407,9 +411,8 @@ public class gallery : MonoBehaviour
         foreach(string str in dl)
         {
             Vector3 startAngle = dAngles.ContainsKey(Dice2.dList[str][0]) ? dAngles[Dice2.dList[str][0]] : Vector3.zero;
-            // Custom dice come after the sprites, spaced 1.45 apart instead of 1.5, so they drift
-            // from the 1.5 slot maths used in Update.
-            die = dice.createDie2(str, new Vector3(-16.6f, 3, 0.9f + lp.z + p * 1.5f + 1.45f * s2 - sliderPos), 1.5f, startAngle, "white");
+            // Custom dice come after the sprites, in the same 1.5 slots as the slot maths in Update.
+            die = dice.createDie2(str, new Vector3(-16.6f, 3, 0.9f + lp.z + p * 1.5f + 1.5f * s2 - sliderPos), 1.5f, startAngle, "white");
             die.rigidbody.isKinematic = true;
             die.tag = "customType";
             die.name = str;

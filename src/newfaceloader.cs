@@ -71,8 +71,9 @@ public class newfaceloader {
         for (int n = 1; n < size + 1; n++)
         {
 
-            // Synchronous read with no yield; a face whose texture comes back null is skipped.
+            // The read is waited for; a face whose texture comes back null is skipped.
             db = new WWW("file://" + Application.persistentDataPath+"/"+dName + n + ".png");
+            while (!db.isDone) { }
             if (db.texture != null)
             {
                 dTexture = combineT(
@@ -105,6 +106,7 @@ public class newfaceloader {
     {
         Texture2D resized;
         WWW ddb = new WWW("file://" + tPath);
+        while (!ddb.isDone) { }
         // Scaling keeps the aspect ratio with the long side capped at 512. Example: 1024x768
         // becomes 512x384. The result overwrites the source file.
         int w = ddb.texture.width;
@@ -176,6 +178,7 @@ public class newfaceloader {
     public string createNormalMap(string path, string dieName)
     {
         WWW normalSource = new WWW("file://" + path);
+        while (!normalSource.isDone) { }
         Texture2D normals = NormalMap(normalSource.texture, 3.0f);
         byte[] bytes = normals.EncodeToPNG();
         File.WriteAllBytes(Application.persistentDataPath + "/" + dieName + "_NM.png", bytes);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 public class tables
 {
@@ -60,12 +61,12 @@ public class tables
 		foreach (KeyValuePair<string, string[]> t in tableTexturesList)
 		{
 			// Colour entries share one white image and tint it via _Color. The r;g;b values are
-			// parsed by float.Parse, which depends on the current culture's decimal separator.
+			// parsed with a dot as the decimal separator, whatever the device's culture.
 			if(t.Value[1] == "c")
 			{
 				string[] rgb = t.Value[0].Split(';');
 				textures.Add(t.Key, new texture("c", "textures/bg/white"));
-				textures[t.Key].color = new Color(float.Parse(rgb[0]),float.Parse(rgb[1]),float.Parse(rgb[2]));
+				textures[t.Key].color = new Color(float.Parse(rgb[0], CultureInfo.InvariantCulture),float.Parse(rgb[1], CultureInfo.InvariantCulture),float.Parse(rgb[2], CultureInfo.InvariantCulture));
 			} 
 			if(t.Value[1] == "i")
 			{
@@ -249,11 +250,12 @@ public class texture
 					txt = Resources.Load(path) as Texture;
 					break;
 				case "custom":
-					// The custom path is read as a local file through WWW with no wait for
-					// completion. The texture is compressed before being stored.
+					// The custom path is read as a local file through WWW, waited for. Each
+					// www.texture is a new copy, so the stored one is the one compressed.
 					WWW www = new WWW("file://"+path);
-					www.texture.Compress(true);
+					while(!www.isDone) {}
 					txt = www.texture;
+					(txt as Texture2D).Compress(true);
 					www.Dispose();
 					break;
 			}

@@ -40,14 +40,15 @@ public sealed class Game : IDisposable
         return true;
     }
 
-    /// <summary>Runs a method of a test class in a fresh load context.</summary>
+    /// <summary>Runs a method of a test class in a fresh load context; the thread's culture is kept.</summary>
     public static void Run(Type type, string method, params object[] args)
     {
         var context = new Fresh();
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
         Type t = context.LoadFromAssemblyPath(typeof(Game).Assembly.Location).GetType(type.FullName);
         try { t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Activator.CreateInstance(t), args); }
         catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-        finally { context.Unload(); }
+        finally { context.Unload(); System.Globalization.CultureInfo.CurrentCulture = culture; }
     }
 
     class Fresh : AssemblyLoadContext
@@ -81,6 +82,13 @@ public sealed class Game : IDisposable
     {
         Console.SetOut(console);
         if (ownData != null) Directory.Delete(ownData, true);
+    }
+
+    /// <summary>A picture file read as the game reads it, waited for.</summary>
+    public static Texture2D Picture(string path)
+    {
+        var read = new WWW("file://" + path);
+        return read.isDone ? read.texture : null;
     }
 
     /// <summary>A picture file of one colour.</summary>

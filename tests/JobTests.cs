@@ -24,6 +24,9 @@ public class JobTests
 
     static Quaternion Pose(string die) => Dice.diceList[die].gameObject.transform.rotation;
 
+    static System.Collections.Generic.List<GalleryDie> ColourRow() => (System.Collections.Generic.List<GalleryDie>)typeof(gallery)
+        .GetField("colorSlider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameObject.Find("Main").GetComponent<gallery>());
+
     [Fact]
     public void Start_FirstStartThenRestartBringsTheStateBack()
     {
@@ -68,12 +71,13 @@ public class JobTests
         Assert.Equal(demo.MODE_GALLERY, demo.mode);
         g.Do(TypeD6);
         Assert.Equal("d6-black", gallery.galleryDie);
-        var colours = (System.Collections.Generic.List<GalleryDie>)typeof(gallery).GetField("colorSlider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(GameObject.Find("Main").GetComponent<gallery>());
-        Assert.Equal(12, colours.Count);
-        Assert.All(colours, c => Assert.Equal("d6(Clone)", c.gameObject.name));
+        Assert.Equal(12, ColourRow().Count);
+        Assert.All(ColourRow(), c => Assert.Equal("d6(Clone)", c.gameObject.name));
         g.Do("tap 83 992");
         Assert.Equal("d6-gold", gallery.galleryDie);
+        g.Do("tap 5 1190", "tap 5 992");
+        Assert.Equal("d6-gold", gallery.galleryDie);
+        Assert.Empty(Debug.errors);
         Assert.DoesNotContain("VerticalSlider", g.Show());
         g.Do("tap 501 992", "tap 34 400");
         Assert.Contains("preview d6-red at 406,399 euler (270.0, 295.0, 0.0) alpha 0.13", g.Show());
@@ -247,6 +251,7 @@ public class JobTests
     public void Backgrounds_FromSettingsMessageAndPicture()
     {
         if (Game.Elsewhere(this)) return;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         using var g = new Game();
         g.Do(Settings + "0;1;1;0;1;1;4");
         Assert.StartsWith("mode 2 table 1 background 4 ", g.Show());
@@ -256,8 +261,8 @@ public class JobTests
         Game.Png(picture, 1024, 600, Color.blue);
         g.Do("send Main addCustomBG mine;" + picture);
         Assert.StartsWith("mode 2 table 1 background mine ", g.Show());
-        Texture t = GameObject.Find("Plane").renderer.material.mainTexture;
-        Assert.Equal((512, 300), (t.width, t.height));
+        var t = (Texture2D)GameObject.Find("Plane").renderer.material.mainTexture;
+        Assert.Equal((512, 300, TextureFormat.DXT5), (t.width, t.height, t.format));
     }
 
     [Fact]
@@ -284,6 +289,9 @@ public class JobTests
         Game.Png(Path.Combine(Application.persistentDataPath, "pic1.png"), 40, 40, Color.white);
         g.Do("send Main createCustomDie one,two,three,four;1,2,3,4;cust;4;pic");
         Assert.Equal("cust-white", gallery.galleryDie);
+        Material gold = ColourRow()[0].gameObject.renderer.material, white = GameObject.Find("galleryDie").renderer.material;
+        Assert.Equal(Color.white, ((Texture2D)gold.mainTexture).GetPixel(176, 35));
+        Assert.Equal(Color.white, ((Texture2D)white.GetTexture("_Texture2")).GetPixel(176, 35));
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "pic_NM.png")));
         g.Do(TapPreview, Roll, "wait");
         Assert.Matches(@"^roll_info '1cust \[(one|two|three|four)\]=[1-4]\\n'$", Line(g, "roll_info"));
@@ -401,6 +409,9 @@ public class JobTests
         Assert.False(demo.p_mode);
         Assert.True(main.GetComponent<shtorka2>().enabled && !main.GetComponent<shtorka1>().enabled);
         Assert.Contains("gui Button 'textures/up' at 1038,84", g.Show());
+        g.Do(Settings + "0;1;1;0;1;1;1;1;5;1;1;1;1;1;1", "send Main setAds 72");
+        Assert.Equal((8.1f, -5.5f), (GameObject.Find("wall1").transform.localPosition.x, GameObject.Find("wall3").transform.localPosition.x));
+        g.Do("send Main setAds 0");
         g.Do(Settings + "0;1;1;0;1;1;1;1;5;1;1;1;1;1;1;1;5;1", "wait");
         Assert.Equal((720, 1280), (Screen.width, Screen.height));
         Assert.True(demo.p_mode && main.GetComponent<shtorka1>().enabled && !main.GetComponent<shtorka2>().enabled);

@@ -153,7 +153,7 @@ public class RuleTests
         Assert.Equal("false", fl.createTexture("c", 6 + 1)[0]);
         string[] made = fl.createTexture("c", 2);
         Assert.Equal(new[] { "ok", Path.Combine(data, "c_black.png"), Path.Combine(data, "c_NM.png") }, made);
-        Texture2D atlas = new WWW("file://" + made[1]).texture, normals = new WWW("file://" + made[2]).texture;
+        Texture2D atlas = Game.Picture(made[1]), normals = Game.Picture(made[2]);
         Assert.Equal((256, 256), (atlas.width, atlas.height));
         Assert.Equal(new Color(1, 0, 0, 1), atlas.GetPixel(27 + 46, 136 + 46));
         Assert.Equal(new Color(0, 1, 0, 1), atlas.GetPixel(132 + 46, 31 + 46));
@@ -165,7 +165,7 @@ public class RuleTests
             string picture = Path.Combine(data, "bg.png");
             Game.Png(picture, w, h, Color.blue);
             fl.addCustomBG("bg", picture);
-            Texture2D t = new WWW("file://" + picture).texture;
+            Texture2D t = Game.Picture(picture);
             Assert.Equal((sw, sh), (t.width, t.height));
             Assert.Equal(Color.blue, t.GetPixel(sw / 2, sh / 2));
         }

@@ -263,14 +263,22 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName) =>
-            StartCoroutine((IEnumerator)PlayerLoop.Method(GetType(), methodName, 0).Invoke(this, null));
+        public Coroutine StartCoroutine(string methodName)
+        {
+            Coroutine c = StartCoroutine((IEnumerator)PlayerLoop.Method(GetType(), methodName, 0).Invoke(this, null));
+            c.method = methodName;
+            return c;
+        }
+
+        /// <summary>Stops the coroutines this behaviour started by that name.</summary>
+        public void StopCoroutine(string methodName) => PlayerLoop.StopCoroutines(this, methodName);
     }
 
     public sealed class Coroutine
     {
         internal IEnumerator routine;
         internal MonoBehaviour owner;
+        internal string method;
         internal bool done;
         internal object waitFor;
         internal double until;
@@ -377,6 +385,11 @@ namespace UnityEngine
             Advance(c);
             if (!c.done) coroutines.Add(c);
             return c;
+        }
+
+        internal static void StopCoroutines(MonoBehaviour owner, string method)
+        {
+            foreach (Coroutine c in coroutines) if (c.owner == owner && c.method == method) c.done = true;
         }
 
         static void Resume(Coroutine c)

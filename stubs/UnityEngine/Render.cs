@@ -50,9 +50,16 @@ namespace UnityEngine
         public void SetFloat(string property, float f) => floats[property] = f;
     }
 
+    /// <summary>A material handed to a renderer is copied for it when it is first read back, so that a
+    /// material several renderers are given stays as it was.</summary>
     public class Renderer : Component
     {
-        public Material material;
+        Material handed, own;
+        public Material material
+        {
+            get => own ??= handed == null ? null : new Material(handed);
+            set { handed = value; own = null; }
+        }
     }
 
     public class Texture : Object
@@ -138,32 +145,46 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads local files ("file://path") at once.</summary>
+    /// <summary>
+    /// A read of a local file. As on the phone, the read has not finished until the game waits for
+    /// it (asks isDone): till then texture is a dummy 8x8 image and LoadImageIntoTexture leaves the
+    /// texture as it is. Each texture asked for is a new copy.
+    /// </summary>
     public class WWW : IDisposable
     {
         readonly string path;
-        Texture2D tex;
-        bool loaded;
+        Texture2D image;
+        bool done;
 
         public WWW(string url) { path = url.StartsWith("file://") ? url.Substring(7) : url; }
+
+        public bool isDone
+        {
+            get
+            {
+                if (!done && File.Exists(path)) image = Texture2D.Decode(File.ReadAllBytes(path), Path.GetFileName(path));
+                return done = true;
+            }
+        }
 
         /// <summary>The decoded image, null when the file is missing.</summary>
         public Texture2D texture
         {
             get
             {
-                if (!loaded && File.Exists(path)) tex = Texture2D.Decode(File.ReadAllBytes(path), Path.GetFileName(path));
-                loaded = true;
-                return tex;
+                if (!done) return new Texture2D(8, 8) { name = "dummy" };
+                if (image == null) return null;
+                var copy = new Texture2D(image.width, image.height) { name = image.name };
+                copy.SetPixels(image.GetPixels());
+                return copy;
             }
         }
 
         public void LoadImageIntoTexture(Texture2D t)
         {
-            Texture2D img = texture;
-            if (img == null) return;
-            t.Resize(img.width, img.height);
-            t.SetPixels(img.GetPixels());
+            if (!done || image == null) return;
+            t.Resize(image.width, image.height);
+            t.SetPixels(image.GetPixels());
         }
 
         public void Dispose() { }
