@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Xml.Serialization;
 
 // Class for the d20 die.
 public class Die_d20 : Die

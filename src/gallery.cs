@@ -1,14 +1,7 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Collections.Generic;
-using System.Security.Cryptography;
-using Path = System.IO.Path;
 using System.Linq;
 using UnityEngine;
-using Object = UnityEngine.Object;
-using Debug = UnityEngine.Debug;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// Gallery screen: a row of die types and a row of die colours that scroll sideways, plus one large

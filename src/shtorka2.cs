@@ -1,11 +1,6 @@
 using UnityEngine;
-using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Diagnostics;
-using Debug=UnityEngine.Debug;
-using Random=UnityEngine.Random;
-using System.Diagnostics.SymbolStore;
 
 public class shtorka2 : MonoBehaviour
 {
