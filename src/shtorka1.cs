@@ -151,7 +151,7 @@ public class shtorka1 : MonoBehaviour
 					// The non-short-circuit & still calls GUI.Button, so the button is drawn at
 					// the limit. Clicks are ignored once dice plus diceNum reach 20. With && the
 					// button would disappear.
-					if((dice.countdType() + guitext3.diceNum < 20) & GUI.Button(new Rect(10+300, 5+top, 56, 56), plus2))
+					if((dice.countdType() + guitext3.diceNum < demo.MAX_DICE_NUMBER) & GUI.Button(new Rect(10+300, 5+top, 56, 56), plus2))
 					{
 						guitext3.diceNum++;
 					}
@@ -170,7 +170,7 @@ public class shtorka1 : MonoBehaviour
 				else
 				{
 					GUI.Label(new Rect(145, 5+top, 100, 56), string.Empty+guitext3.diceNum, blankSkin.customStyles[1]);
-					if((dice.countdType() + guitext3.diceNum < 20) & GUI.Button(new Rect(10+300, 5+top, 56, 56), up))
+					if((dice.countdType() + guitext3.diceNum < demo.MAX_DICE_NUMBER) & GUI.Button(new Rect(10+300, 5+top, 56, 56), up))
 					{
 						guitext3.diceNum++;
 					}
@@ -275,7 +275,7 @@ public class shtorka1 : MonoBehaviour
 					GUI.Label(new Rect(120, 0+top, 150, 56), string.Empty+guitext.total, blankSkin.customStyles[0]);
 					if(GUI.Button(new Rect(25, 5+top, 56, 56), minus2))
 					{
-						dm.SetMode(3);
+						dm.SetMode(demo.MODE_REMOVE);
 					}
 				}
 				else
@@ -287,7 +287,7 @@ public class shtorka1 : MonoBehaviour
 					}
 					if(GUI.Button(new Rect(20, 5+top, 56, 56), down))
 					{
-						dm.SetMode(3);
+						dm.SetMode(demo.MODE_REMOVE);
 					}
 				}
 				if(shtorka3.pos > 1)

@@ -130,9 +130,9 @@ void OnGUI()
 {
 	// The panel draws only in gallery modes (1, 4) with the gallery slider shown, or in roll modes
 	// (2, 5) with the roll slider shown.
-	if ((((demo.mode == 1 || demo.mode == 4) && demo.showSliderPanelGall) || ((demo.mode == 2 || demo.mode == 5) && demo.showSliderPanelRoll))) 
+	if ((((demo.mode == demo.MODE_GALLERY || demo.mode == demo.MODE_DICE_SHTORKA) && demo.showSliderPanelGall) || ((demo.mode == demo.MODE_ROLL || demo.mode == demo.MODE_ROLL_SHTORKA) && demo.showSliderPanelRoll))) 
 	{
-		if(demo.mode==1)
+		if(demo.mode==demo.MODE_GALLERY)
 		{
 			BeginGUI();
 			GUI.depth = 0;
@@ -143,7 +143,7 @@ void OnGUI()
 				// The non-short-circuit & makes GUI.Button run every frame even at the limit, so
 				// the button stays drawn. The limit keeps dice already of this type plus the
 				// pending count below 20.
-				if ((dice.countdType(string.Empty) + guitext3.diceNum) < 20 & GUI.Button (new Rect (380, 0.88f*height-0.9f*demo.adsHeight, 56, 56), plus2, new GUIStyle()))
+				if ((dice.countdType(string.Empty) + guitext3.diceNum) < demo.MAX_DICE_NUMBER & GUI.Button (new Rect (380, 0.88f*height-0.9f*demo.adsHeight, 56, 56), plus2, new GUIStyle()))
 				{
 			 		guitext3.diceNum++;
 		 		}
@@ -165,7 +165,7 @@ void OnGUI()
 			{
 				GUI.Label(new Rect(160, 0.85f*height-0.9f*demo.adsHeight, 150, 90), "" + guitext3.diceNum, blankSkin.customStyles[1]);
 
-				if ((dice.countdType(string.Empty) + guitext3.diceNum) < 20 & GUI.Button (new Rect (380, 0.88f*height-0.9f*demo.adsHeight, 60, 60), up, new GUIStyle())) {
+				if ((dice.countdType(string.Empty) + guitext3.diceNum) < demo.MAX_DICE_NUMBER & GUI.Button (new Rect (380, 0.88f*height-0.9f*demo.adsHeight, 60, 60), up, new GUIStyle())) {
 					guitext3.diceNum++;
 				}
 				if ((guitext3.diceNum > 1) & GUI.Button (new Rect (20, 0.88f*height-0.9f*demo.adsHeight, 60, 60), down, new GUIStyle())) 
@@ -253,7 +253,7 @@ void OnGUI()
 		}
 
 		// The roll panel is only drawn while the slider is open above zero.
-		if (demo.showSliderPanelRoll && demo.mode == 2 && boxPos > 0) 
+		if (demo.showSliderPanelRoll && demo.mode == demo.MODE_ROLL && boxPos > 0) 
 		{
 			BeginGUI();
 			GUI.depth = 0;
@@ -265,7 +265,7 @@ void OnGUI()
 				// Adding dice is blocked while paused. The minus/down button has no such check.
 				if ((GUI.Button (new Rect (860, -15+top, 70, 70), plus2, new GUIStyle())) && !demo.paused) 
 				{
-					dm.SetMode (1);
+					dm.SetMode (demo.MODE_GALLERY);
 				}
 
 				GUI.Label (new Rect (401, 35+top, 150, 90), "" + guitext.total, blankSkin.customStyles[2]);// text behind 1
@@ -277,7 +277,7 @@ void OnGUI()
 
 				if (GUI.Button (new Rect (20, -15+top, 70, 70), minus2, new GUIStyle())) 
 				{
-					dm.SetMode (3);
+					dm.SetMode (demo.MODE_REMOVE);
 				}
 			}
 			else
@@ -287,11 +287,11 @@ void OnGUI()
 
 				if ((GUI.Button (new Rect (860, -15+top, 70, 70), up, new GUIStyle())) && !demo.paused) 
 				{
-					dm.SetMode (1);
+					dm.SetMode (demo.MODE_GALLERY);
 				}
 				if (GUI.Button (new Rect (20, -15+top, 70, 70), down, new GUIStyle())) 
 				{
-					dm.SetMode (3);
+					dm.SetMode (demo.MODE_REMOVE);
 				}
 
 			}

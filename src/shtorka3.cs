@@ -104,7 +104,7 @@ public class shtorka3 : MonoBehaviour {
 		
 		if (Input.GetMouseButton(0) || Input.GetMouseButtonDown(0) || Input.GetMouseButtonUp(0))
 		{
-			if ((((demo.mode == 1 || demo.mode == 4) && demo.showSliderPanelGall && demo.p_mode) || ((demo.mode == 2 || demo.mode == 5) && demo.showSliderPanelRoll))) 
+			if ((((demo.mode == demo.MODE_GALLERY || demo.mode == demo.MODE_DICE_SHTORKA) && demo.showSliderPanelGall && demo.p_mode) || ((demo.mode == demo.MODE_ROLL || demo.mode == demo.MODE_ROLL_SHTORKA) && demo.showSliderPanelRoll))) 
 			{
 				// The strip rect is in GUI coordinates (y down). inRect flips the mouse y to
 				// match.
@@ -156,9 +156,9 @@ public class shtorka3 : MonoBehaviour {
 		GUI.skin = blankSkin;//set new skin
 		GUI.depth = 10;
 
-		if (((demo.mode == 1 || demo.mode == 4) && demo.showSliderPanelGall) || ((demo.mode == 2 || demo.mode == 5) && demo.showSliderPanelRoll)) 
+		if (((demo.mode == demo.MODE_GALLERY || demo.mode == demo.MODE_DICE_SHTORKA) && demo.showSliderPanelGall) || ((demo.mode == demo.MODE_ROLL || demo.mode == demo.MODE_ROLL_SHTORKA) && demo.showSliderPanelRoll)) 
 		{
-			if ((demo.mode == 1 || demo.mode == 4) && demo.showSliderPanelGall) //only for menuShake
+			if ((demo.mode == demo.MODE_GALLERY || demo.mode == demo.MODE_DICE_SHTORKA) && demo.showSliderPanelGall) //only for menuShake
 			{
 				tBoxArt = new Rect (0, h - areaHeight - boxPos, areaWidth, areaHeight);
 				tBoxRect = new Rect (0, h - areaHeight - boxPos, w, h);
@@ -176,7 +176,7 @@ public class shtorka3 : MonoBehaviour {
 					GUI.Box (tBoxRect, "");
 				}
 			}
-			else if ((demo.mode == 2 || demo.mode == 5) && demo.showSliderPanelRoll) 
+			else if ((demo.mode == demo.MODE_ROLL || demo.mode == demo.MODE_ROLL_SHTORKA) && demo.showSliderPanelRoll) 
 			{
 				tBoxArt = new Rect (0, h - areaHeight - boxPos, areaWidth, areaHeight);
 				tBoxRect = new Rect (0, h - areaHeight - boxPos, w, h);
