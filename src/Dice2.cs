@@ -150,7 +150,7 @@ public class Dice2 : MonoBehaviour {
 				dieObject.renderer.material = dMats[dieType + "-" + matType];
 			}
 			else{
-				Material mat = Instantiate(Resources.Load("Materials/"+  matName) as Material) as Material;
+				Material mat = Instantiate(Resources.Load("Materials/"+  matName)) as Material;
 				Texture2D texture = new Texture2D(256, 256, TextureFormat.ARGB32, false);
 				image = new WWW("file://" + dList[dieType][1]);
 				while(!image.isDone) {}
@@ -176,7 +176,7 @@ public class Dice2 : MonoBehaviour {
 				dieObject.renderer.material = dMats[dieType + "-" + matType];
 			}
 			else{
-				Material mat = Instantiate(Resources.Load("Materials/"+  matName) as Material) as Material;
+				Material mat = Instantiate(Resources.Load("Materials/"+  matName)) as Material;
 				Texture2D texture = new Texture2D(256, 256, TextureFormat.ARGB32, false);
 				image = new WWW("file://" + dList[dieType][1]);
 				while(!image.isDone) {}

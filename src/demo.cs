@@ -259,7 +259,6 @@ public class demo : MonoBehaviour
 	/// cases can still see the previous mode.
 	/// </summary>
 	public void SetMode(int pMode){
-		GameObject camera2 = gallCamera;
 		switch(pMode) {			//mode 1
 			case MODE_GALLERY:
 				if(!p_mode) GetComponent<shtorka3>().enabled = false;
@@ -273,7 +272,7 @@ public class demo : MonoBehaviour
 				// reached.
 				guitext3.diceNum = (dice.countdType(string.Empty) < MAX_DICE_NUMBER) ? 1 : 0;
 				
-				camera2.camera.enabled = true;
+				gallCamera.camera.enabled = true;
 				dice.disableDice(table);
 				
 			break;
@@ -287,7 +286,7 @@ public class demo : MonoBehaviour
 				pacc = Input.acceleration;
 				GameObject.Find("guitext2").guiText.enabled = true;
 				if(mode ==  MODE_GALLERY){
-					camera2.camera.enabled = false;
+					gallCamera.camera.enabled = false;
 					
 					dice.enableDice(table);
 					gall.deactivateGallery();
@@ -501,7 +500,6 @@ public class demo : MonoBehaviour
 	}
 	
 	public void initPageSelectors(){
-		Sprite s;
 		// Creates seven page selectors named p1 to p7. Tap handling reads the table number from
 		// the second character of the name, so this only works for single-digit table numbers.
 		for(int i =1;i < 8;i++){
@@ -510,29 +508,28 @@ public class demo : MonoBehaviour
 			go.name = "p"+i;
 			go.transform.parent = GameObject.Find("PageSelectors").transform;
 			
-				controlsSprites.Add("p"+i,s = spriteMan.AddSprite(go, 7f, 7f, 0,128,128,128, false));
+				controlsSprites.Add("p"+i,spriteMan.AddSprite(go, 7f, 7f, 0,128,128,128, false));
 		}
 	}
 	
 	public void initControls(){
-		Sprite s;
 		GameObject go = (GameObject) Instantiate( this.btn, new Vector3(-6.6f,5.3f,11.8f),Quaternion.identity);
 		go.transform.Rotate(new Vector3(0,180,0));
 		go.name = "history";
 		go.transform.parent = GameObject.Find("Controls").transform;
-		controlsSprites.Add("history",s = spriteMan.AddSprite(go, 10f, 10f, 0,128,128,128, false));
+		controlsSprites.Add("history",spriteMan.AddSprite(go, 10f, 10f, 0,128,128,128, false));
 		
 		go = (GameObject) Instantiate( this.btn, new Vector3(6.85f,5.3f,11.8f),Quaternion.identity);
 		go.transform.Rotate(new Vector3(0,180,0));
 		go.name = "menu";
 		go.transform.parent = GameObject.Find("Controls").transform;
-		controlsSprites.Add("menu",s = spriteMan.AddSprite(go, 10f, 10f, 128,128,128,128, false));
+		controlsSprites.Add("menu",spriteMan.AddSprite(go, 10f, 10f, 128,128,128,128, false));
 		
 		go = (GameObject) Instantiate( this.btn, new Vector3(5.1f,5.3f,11.8f),Quaternion.identity);
 		go.transform.Rotate(new Vector3(0,180,0));
 		go.name = "pause";
 		go.transform.parent = GameObject.Find("Controls").transform;
-		controlsSprites.Add("pause",s = spriteMan.AddSprite(go, 10f, 10f, 256,128,128,128, false));
+		controlsSprites.Add("pause",spriteMan.AddSprite(go, 10f, 10f, 256,128,128,128, false));
 	}
 	
 	/// <summary>
@@ -555,11 +552,11 @@ public class demo : MonoBehaviour
 		// Field 5 must be 0, 1 or 2.
 		gravStrength = gravPower[Int32.Parse(sections[5])];
 		
-		useGravity = (Int32.Parse(sections[0]) == 1) ? true : false;
+		useGravity = Int32.Parse(sections[0]) == 1;
 		// With tilt gravity off, gravity is reset to straight down at the chosen strength.
 		if(!useGravity){
 			gravity = new Vector3(0f, -1f, 0f);
-			Physics.gravity = (float)gravStrength * gravity;
+			Physics.gravity = gravStrength * gravity;
 		}
 		
 		useFreeze = Int32.Parse(sections[3]) == 1;
@@ -698,9 +695,9 @@ public class demo : MonoBehaviour
 	}
 	 
 	void changeCamera(){
-		GameObject camera1 = GameObject.Find("Camera2"), camera2 = rollCamera;
+		GameObject camera1 = GameObject.Find("Camera2");
 		if(camera1.camera.enabled){
-			camera2.camera.enabled = true;
+			rollCamera.camera.enabled = true;
 			camera1.camera.enabled = false;
 		} else {
 			camera1.camera.enabled = true;
@@ -785,8 +782,7 @@ public class demo : MonoBehaviour
 		}
 		
 		if(Input.GetKeyDown(KeyCode.F12)){
-			GameObject camera1 = rollCamera;
-			camera1.transform.position = new Vector3(0f, 30f, 0f);;
+			rollCamera.transform.position = new Vector3(0f, 30f, 0f);
 		}
 		// Pointer input is ignored while the slider panel is pulled out, except in remove mode.
 		if(Input.GetMouseButton(0) || Input.GetMouseButtonDown(0) || Input.GetMouseButtonUp(0)){
@@ -896,8 +892,6 @@ public class demo : MonoBehaviour
 					// at the camera's depth.
 					if((new Vector2(Input.mousePosition.x, Input.mousePosition.y) - touchStartPos).sqrMagnitude > 50){
 						GameObject go = GameObject.Find(selname);
-						Die d = (Die) go.GetComponent(typeof(Die));
-						
 						Vector3 v = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x,Input.mousePosition.y, rollCamera.transform.localPosition.y));
 						go.transform.localPosition = v;
 						return;
@@ -968,19 +962,18 @@ public class demo : MonoBehaviour
 	/// behind them. They are turned back on before returning.
 	/// </summary>
 	private RaycastHit onPoint(){
-		GameObject camera2 = rollCamera;
 		floor.active = false;
 		wall3.active = false;
 		wall1.active = false;
 		
 		Vector3 fingerPos;
 		if(Input.touchCount > 0){
-			fingerPos = (Vector3) Input.touches[0].position;
+			fingerPos = Input.touches[0].position;
 		} else {
 			fingerPos = Input.mousePosition;
 		}
 		RaycastHit _hit = new RaycastHit();
-		Physics.Raycast (camera2.camera.ScreenPointToRay(fingerPos), out _hit);
+		Physics.Raycast (rollCamera.camera.ScreenPointToRay(fingerPos), out _hit);
 		floor.active = true;
         wall3.active = true;
         wall1.active = true;
@@ -996,11 +989,10 @@ public class demo : MonoBehaviour
 	/// </summary>
 	private RaycastHit onPoint4(){
 		Vector3 fingerPos;
-		GameObject camera = gallCamera;
 		    
-			fingerPos = (Vector3) Input.mousePosition;
+			fingerPos = Input.mousePosition;
 		RaycastHit _hit = new RaycastHit();
-		Physics.Raycast (camera.camera.ScreenPointToRay(fingerPos), out _hit);
+		Physics.Raycast (gallCamera.camera.ScreenPointToRay(fingerPos), out _hit);
 		return _hit;
 	}
 	
@@ -1012,7 +1004,7 @@ public class demo : MonoBehaviour
 		dir = Input.acceleration;
 		if(useGravity){
 			if (dir.sqrMagnitude>0) gravity.Set(-dir.y, dir.z, dir.x);    
-			Physics.gravity = (float)gravStrength * gravity;
+			Physics.gravity = gravStrength * gravity;
 		}
 		if (useShake && mode == MODE_ROLL) {
 			// Shake is measured as the change in acceleration since the last physics step. A roll

@@ -111,8 +111,7 @@ public class gallery : MonoBehaviour
         {
             if (!Application.isEditor && Input.GetMouseButtonDown(0))
             {
-                Camera _cam = Camera.main;
-                Vector3 touch = _cam.ScreenToViewportPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
+                Vector3 touch = Camera.main.ScreenToViewportPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
                 Vector3 t2 = camGallery.camera.ViewportToWorldPoint(new Vector3(touch.x, touch.y, 10));
 
                 // Band 0.85-0.95 is the type row and 0.7-0.85 the colour row; both map to a slot
