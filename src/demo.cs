@@ -907,7 +907,7 @@ public class demo : MonoBehaviour
 				case MODE_GALLERY://ROLL GALLERY
 				
 				if(Input.GetMouseButtonDown (0)){
-					hit = onPoint4();
+					hit = onGalleryPoint();
 					if (hit.transform!=null){
 						if(hit.rigidbody && hit.transform.name == "galleryDie"){
 							// Adds the chosen die once for each count in guitext3.diceNum,
@@ -934,7 +934,7 @@ public class demo : MonoBehaviour
 				if(Input.GetMouseButton (0) && shtorka3.pos < 2 ){
 					if(Camera.main.ScreenToViewportPoint (new Vector3(Input.mousePosition.x,Input.mousePosition.y,0)).y > 0.85f){
 						dt = Time.time - touchStartTime;
-						hit = onPoint4();
+						hit = onGalleryPoint();
 						if(hit.transform != null && dt > 1f 
 							&& (hit.transform.tag == "customType")){
 							touchStartTime = Time.time;
@@ -987,7 +987,7 @@ public class demo : MonoBehaviour
 	/// Raycast through the gallery camera. It uses the mouse position, which Unity also fills from
 	/// the first touch on Android.
 	/// </summary>
-	private RaycastHit onPoint4(){
+	private RaycastHit onGalleryPoint(){
 		Vector3 fingerPos;
 		    
 			fingerPos = Input.mousePosition;
